@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class FPSCounter : MonoBehaviour
+{
+    float deltaTime = 0.0f;
+
+    void Update()
+    {
+        // Exponential moving average, where each frame moves the value 10% toward the latest
+        // unscaled frame time.
+        deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
+    }
+
+    void OnGUI()
+    {
+    }
+}

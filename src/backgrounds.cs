@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class backgrounds : MonoBehaviour
+{
+	public int parallaxLayers;
+	public float parallaxSubtlety;
+	private GameObject player;
+    private levelData levelData;
+    private Vector3 playerPos;
+	private Vector3 parentPos;
+
+	void Start()
+	{
+		parentPos = transform.parent.position;
+		player = GetComponentInChildren<Camera>().gameObject;
+        levelData = GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>();
+    }
+
+	void Update()
+	{
+    	parentPos = transform.parent.position;
+    	playerPos = player.transform.position;
+		Vector3 camDif = playerPos - parentPos;
+		// Starts at child 1, so child 0 never scrolls. Children from index parallaxLayers upward
+		// are also left untouched.
+		for (int i = 1; i < parallaxLayers; i++)
+		{
+			// Farther layers move less: with subtlety 2 and a camera 10 right of the parent, layer
+			// 1 shifts -5 and layer 2 shifts -2.5. Z is forced to 0.
+			transform.GetChild(i).position = new Vector3(camDif.x * -1 / (i * parallaxSubtlety) + parentPos.x,
+			transform.GetChild(i).position.y, 0);
+		}
+	}
+}
