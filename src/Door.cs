@@ -151,8 +151,7 @@ public class Door : MonoBehaviour
                 }
                 else //if no save type, grab the next level associated with the levelData of the current level
                 {
-                    // Uses the first LevelData found by tag, not the ld picked by scene in Start.
-                    saveManager.setLevel(GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>().nextScene);
+                    saveManager.setLevel(ld.nextScene);
                 }
                 StartCoroutine(loadNewArea());
             }
@@ -253,7 +252,7 @@ public class Door : MonoBehaviour
                 yield return new WaitForEndOfFrame();
             }
 
-            shader.SetFloat("CircleSize", 1.5f);
+            shader.SetFloat("_CircleSize", 1.5f);
 
             finalDoor = GameObject.FindGameObjectWithTag("DoorFinalContainer");
             if(finalDoor != null)

@@ -61,15 +61,13 @@ public class EndLab : MonoBehaviour
         SceneManager.sceneLoaded -= OnSceneLoaded;
         yield return new WaitForSeconds(0.5f);
 
+        saveManager.setLevel(sceneToLoad);
         saveManager.setMusicSet(4);
         saveManager.setMusicSetPart(0);
         saveManager.saveToXML();
 
         fadeSprite.DOFade(0, 5);
         GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerMovement>().respawn(true);
-        // Records End_1 as the current level, but only after the earlier save, so it is saved
-        // later.
-        saveManager.setLevel(sceneToLoad);
 
 
         yield return new WaitForSeconds(5);

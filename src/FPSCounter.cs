@@ -13,5 +13,6 @@ public class FPSCounter : MonoBehaviour
 
     void OnGUI()
     {
+        GUI.Label(new Rect(10, 10, 200, 20), string.Format("{0:0.0} ms ({1:0} fps)", deltaTime * 1000f, 1f / deltaTime));
     }
 }

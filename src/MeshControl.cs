@@ -92,10 +92,9 @@ public class MeshControl : MonoBehaviour
         Mesh p2Mesh = levelPreview2.GetComponent<MeshFilter>().mesh;
         Mesh p3Mesh = levelPreview3.GetComponent<MeshFilter>().mesh;
         
-        // Only the first two previews are cleared, so the third keeps its last shape when fewer
-        // than three levels are shown.
         p1Mesh.Clear();
         p2Mesh.Clear();
+        p3Mesh.Clear();
 
         // One less than lastScreen, so lastScreen 4 gives level 3 and the three-part layout.
         int level = GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>().lastScreen - 1;
@@ -683,7 +682,7 @@ public class MeshControl : MonoBehaviour
     {
 
         float handX = hand.position.x;
-        float handXOtherMirror = -hand.position.x + levelData.lineOfSymmetry * 2;
+        float handXOtherMirror = -hand.position.x + GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>().lineOfSymmetry * 2;
           
         // define the mesh for the Tangram
         Mesh mesh = GetComponent<MeshFilter>().mesh;

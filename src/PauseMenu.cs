@@ -325,7 +325,7 @@ public class PauseMenu : MonoBehaviour
         // The background widens with depth: level 0 gives scale 2 and x 704, level 1 scale 4 and x
         // 448, level 2 scale 6 and x 192.
         tween1 = background.DOScaleX((subMenuLevel+1)*2,0.5f);
-        tween2 = background.DOLocalMoveX((subMenuLevel+1)*2*-256+960,0.5f);
+        tween2 = background.DOLocalMoveX((subMenuLevel+1)*-256+960,0.5f);
     }
 
     IEnumerator fadeMenu(GameObject menuToFade, bool killStartupScene = false) {

@@ -70,6 +70,7 @@ public class PlayerMovement : MonoBehaviour
         sprite2 = gameObject.GetComponentsInChildren<Animator>()[1];
         sounds = GetComponents<AudioSource>();
         this.levelData = GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>();
+        respawnPoint = this.levelData.spawnPosition;
         adjustToLevelType();
         platforms = GameObject.FindGameObjectsWithTag("Platform");
         speed = PlayerPrefs.GetInt("FasterHand") == 1 ? speedFast : speedSlow;
@@ -314,7 +315,7 @@ public class PlayerMovement : MonoBehaviour
 			    // velocity of the previous step.
 			    if (prevVelY < -8f)
 			    {
-				    if (!controlDisabled && !sounds[i].isPlaying)
+				    if (!controlDisabled && !sounds[1].isPlaying)
 				    {
 					    sounds[1].Play();
 				    }
@@ -547,6 +548,7 @@ public class PlayerMovement : MonoBehaviour
 	    // The new scene must finish loading before its LevelData and cameras can be found.
 	    yield return new WaitUntil(() => newScene.isDone == true);
 	    this.levelData = GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>();
+	    respawnPoint = this.levelData.spawnPosition;
 	    adjustToLevelType();
 	    GameObject[] newCameras = GameObject.FindGameObjectsWithTag("Cameras");
 	    // The new cameras take the x and z of the bridge's camera, so the view does not jump.

@@ -22,13 +22,12 @@ public class Volume : MonoBehaviour
             slider.value = PlayerPrefs.GetFloat(saveName);
         }
         else {
-            // For a new key the slider keeps its inspector value, which may differ from
-            // initialValue.
+            slider.value = initialValue;
             PlayerPrefs.SetFloat(saveName, initialValue);
         }
         // Converts linear volume to decibels: 0.5 gives about -6 dB and 1 gives 0 dB. A value of 0
         // gives negative infinity, so the slider minimum should be above 0.
-        mixer.SetFloat("volume", Mathf.Log(slider.value) * 20);
+        mixer.SetFloat("volume", Mathf.Log10(slider.value) * 20);
     }
     // Update is called once per frame
     void Update()
@@ -40,7 +39,7 @@ public class Volume : MonoBehaviour
     }
 
     public void updateValue() {
-        mixer.SetFloat("volume", Mathf.Log(slider.value) * 20);
+        mixer.SetFloat("volume", Mathf.Log10(slider.value) * 20);
         PlayerPrefs.SetFloat(saveName, slider.value);
     }
 }

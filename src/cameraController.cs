@@ -115,14 +115,18 @@ public class cameraController : MonoBehaviour
 
         cam.aspect = mainCam.aspect;
         // Render textures must be released before their size can change, and Create allocates them
-        // again; Render3 is not resized.
+        // again.
         Render1.Release();
         Render2.Release();
+        Render3.Release();
         Render1.width = width;
         Render1.height = height;
         Render2.width = width;
         Render2.height = height;
+        Render3.width = width;
+        Render3.height = height;
         Render1.Create();
         Render2.Create();
+        Render3.Create();
     }
 }

@@ -15,7 +15,7 @@ public class endCameraZoomOut : MonoBehaviour
     private SpriteRenderer sr2;
 
     [SerializeField]
-    private Volume volume;
+    private UnityEngine.Rendering.Volume volume;
     // Start is called before the first frame update
     void Start()
     {
