@@ -165,11 +165,12 @@ public static class Scenes
             cc.Render2 = renders[1];
             cc.Render3 = renders[2];
 
-            // The floor's top is at local y -2.38, so a player at the spawn point stands on it; the cut clips it.
+            // The floor's top is at local y -2.38, so a player at the spawn point stands on it; the cut clips it
+            // (collisionControl splices the cut into a path that runs clockwise from the top left).
             GameObject floor = obj("Floor", level, "Platform");
             floor.layer = LayerMask.NameToLayer("Ignore Raycast");
             floor.transform.localPosition = new Vector3(0, -3.38f, 0);
-            floor.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-12, -1), new Vector2(12, -1), new Vector2(12, 1), new Vector2(-12, 1) };
+            floor.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-12, 1), new Vector2(12, 1), new Vector2(12, -1), new Vector2(-12, -1) };
             floor.AddComponent<collisionControl>();
         }
 
