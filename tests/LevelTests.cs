@@ -154,6 +154,22 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void freeze_platform_reset_puts_it_back()
+    {
+        boot();
+        GameObject f = obj("Freeze", null, "Platform");
+        f.transform.localPosition = new Vector3(1, 2, 0);
+        poly(f);
+        platFreeze pf = f.AddComponent<platFreeze>();
+        pf.attractedTo = obj("Goal");
+        poly(pf.attractedTo);
+        EngineHost.Step();
+        f.transform.localPosition = new Vector3(4, 5, 0);
+        pf.reset();
+        at(1, 2, f.transform.localPosition);
+    }
+
+    [Fact]
     public void collision_respawns_player_and_resets_level()
     {
         boot();
