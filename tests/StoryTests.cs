@@ -308,6 +308,7 @@ public class StoryTests : GameTest
         b.parallaxLayers = 2;
         b.parallaxSubtlety = 2;
         go("FPS").AddComponent<FPSCounter>();
+        lightshaft_sway sway = go("Shaft").AddComponent<lightshaft_sway>();
         GameObject prefab = go("Ball"), em = go("Emitter");
         prefab.AddComponent<EnergyBall>();
         em.transform.position = new Vector3(2, 1, 0);
@@ -320,6 +321,7 @@ public class StoryTests : GameTest
         EngineHost.StepSeconds(2);
         Assert.Equal(new Vector3(-4, 0, 0), bg.transform.GetChild(1).position);
         Assert.Equal("20.0 ms (50 fps)", GUI.lastLabel);
+        Assert.Equal(0.5f * Mathf.Sin(Time.time * 0.5f), sway.transform.localPosition.x, 4);
         // Spawned in the last band (y 5), flying up at 1 unit/s until 8 units away.
         Assert.InRange(ball.transform.position.y, 7, 7.2f);
         EngineHost.StepSeconds(7);
@@ -330,6 +332,17 @@ public class StoryTests : GameTest
         fin.tag = "Finish";
         fin.AddComponent<Ending>().moveDown();
         Assert.Equal(-4, fin.transform.position.y);
+
+        // Out of bounds: only the player's touch is reported.
+        var log = new System.IO.StringWriter();
+        var was = Console.Out;
+        Console.SetOut(log);
+        OOBAchievement oob = go("OOB").AddComponent<OOBAchievement>();
+        oob.SendMessage("OnCollisionEnter2D", new Collision2D(fin.AddComponent<BoxCollider2D>()));
+        Assert.Equal("", log.ToString());
+        oob.SendMessage("OnCollisionEnter2D", new Collision2D(player.GetComponent<Collider2D>()));
+        Console.SetOut(was);
+        Assert.Contains("Achievement Get", log.ToString());
     }
 
     [Fact]
