@@ -39,12 +39,6 @@ namespace UnityEngine
             Vector3 a = min, b = max;
             return point.x >= a.x && point.x <= b.x && point.y >= a.y && point.y <= b.y && point.z >= a.z && point.z <= b.z;
         }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 a = min, b = max, c = bounds.min, d = bounds.max;
-            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-        }
     }
 
     public struct RaycastHit2D
@@ -263,7 +257,6 @@ namespace UnityEngine
         public PhysicsMaterial2D(string name) { this.name = name; }
 
         public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
 
     public class Rigidbody2D : Component

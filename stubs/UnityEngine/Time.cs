@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float deltaTime => (float)(inFixed ? fixedD : lastDelta);
         public static float unscaledTime => (float)UnscaledNow;
         public static float unscaledDeltaTime => (float)Frame;
-        public static float realtimeSinceStartup => (float)UnscaledNow;
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get => (float)fixedD; set => fixedD = value; }
         public static int frameCount { get; internal set; }
