@@ -297,7 +297,8 @@ public static class Scenes
         return a;
     }
 
-    static GameObject obj(string name, GameObject parent = null, string tag = null)
+    /// <summary>A new object, tagged and under a parent where given.</summary>
+    public static GameObject obj(string name, GameObject parent = null, string tag = null)
     {
         GameObject g = new GameObject(name);
         if (tag != null) g.tag = tag;

@@ -36,6 +36,15 @@ public abstract class GameTest : IDisposable
         EngineHost.StepSeconds(3);
     }
 
+    /// <summary>Boots, starts play from the title menu and plays the intro until control is back.</summary>
+    protected static PlayerMovement play()
+    {
+        boot();
+        GameObject.Find("TitleMenu").GetComponent<PauseMenu>().resume();
+        EngineHost.StepSeconds(9);
+        return player;
+    }
+
     protected static T find<T>(string tag) where T : Component
     {
         return GameObject.FindGameObjectWithTag(tag).GetComponent<T>();

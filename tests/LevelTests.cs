@@ -7,14 +7,6 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    static GameObject obj(string name, GameObject parent = null, string tag = null)
-    {
-        GameObject g = new GameObject(name);
-        if (tag != null) g.tag = tag;
-        if (parent != null) g.transform.SetParent(parent.transform, false);
-        return g;
-    }
-
     static PolygonCollider2D poly(GameObject g) => g.AddComponent<PolygonCollider2D>();
 
     static void set(object o, params object[] fields)
@@ -36,14 +28,14 @@ public class LevelTests : GameTest
     // A switched platform: collider, sprite, and an indicator with its light.
     static GameObject plat()
     {
-        GameObject g = obj("Plat");
+        GameObject g = Scenes.obj("Plat");
         poly(g);
         g.AddComponent<collisionControl>().manualLevelControl = true;
         g.AddComponent<SpriteRenderer>();
-        GameObject i = obj("Indicator", g);
+        GameObject i = Scenes.obj("Indicator", g);
         i.AddComponent<SpriteRenderer>();
         i.AddComponent<Light2D>();
-        obj("Glow", i);
+        Scenes.obj("Glow", i);
         return g;
     }
 
@@ -62,7 +54,7 @@ public class LevelTests : GameTest
 
     static manualPlatSwitch manual()
     {
-        manualPlatSwitch m = obj("Manual", null, "PlatformManual").AddComponent<manualPlatSwitch>();
+        manualPlatSwitch m = Scenes.obj("Manual", null, "PlatformManual").AddComponent<manualPlatSwitch>();
         m.plat1 = plat();
         m.plat2 = plat();
         set(m, "indicator1", ind(m.plat1), "indicator2", ind(m.plat2));
@@ -71,8 +63,8 @@ public class LevelTests : GameTest
 
     static GameObject button(manualPlatSwitch m)
     {
-        GameObject b = obj("Button", null, "Button");
-        obj("RedLight", b);
+        GameObject b = Scenes.obj("Button", null, "Button");
+        Scenes.obj("RedLight", b);
         b.AddComponent<AudioSource>();
         set(b.AddComponent<switchButton>(), "platformScripts", new[] { m });
         return b;
@@ -83,7 +75,7 @@ public class LevelTests : GameTest
     {
         boot();
         GameObject a = plat(), b = plat();
-        platSwitch s = obj("Switch").AddComponent<platSwitch>();
+        platSwitch s = Scenes.obj("Switch").AddComponent<platSwitch>();
         set(s, "startingState", startingState, "plat1", a, "plat2", b, "indicator1", ind(a), "indicator2", ind(b));
         EngineHost.StepSeconds(1);
         solid(startingState ? a : b, startingState ? b : a);
@@ -120,14 +112,14 @@ public class LevelTests : GameTest
     // A magnet platform at (0, 0) drawn to targets at x 4 and -4.
     static platMagnet magnet()
     {
-        GameObject g = obj("Magnet", null, "Platform");
+        GameObject g = Scenes.obj("Magnet", null, "Platform");
         poly(g);
         g.AddComponent<Rigidbody2D>();
         g.AddComponent<SpriteShapeRenderer>();
         g.AddComponent<collisionControl>().manualLevelControl = true;
         platMagnet m = g.AddComponent<platMagnet>();
-        poly(m.attractedTo = obj("Target")).transform.localPosition = new Vector3(4, 0, 0);
-        poly(m.attractedTo2 = obj("Target2")).transform.localPosition = new Vector3(-4, 0, 0);
+        poly(m.attractedTo = Scenes.obj("Target")).transform.localPosition = new Vector3(4, 0, 0);
+        poly(m.attractedTo2 = Scenes.obj("Target2")).transform.localPosition = new Vector3(-4, 0, 0);
         return m;
     }
 
@@ -157,11 +149,11 @@ public class LevelTests : GameTest
     public void freeze_platform_reset_puts_it_back()
     {
         boot();
-        GameObject f = obj("Freeze", null, "Platform");
+        GameObject f = Scenes.obj("Freeze", null, "Platform");
         f.transform.localPosition = new Vector3(1, 2, 0);
         poly(f);
         platFreeze pf = f.AddComponent<platFreeze>();
-        pf.attractedTo = obj("Goal");
+        pf.attractedTo = Scenes.obj("Goal");
         poly(pf.attractedTo);
         EngineHost.Step();
         f.transform.localPosition = new Vector3(4, 5, 0);
@@ -183,7 +175,7 @@ public class LevelTests : GameTest
         hand.position = new Vector3(5, -10, -7);
         EngineHost.StepSeconds(3);
         Assert.True(mag.transform.localPosition.x > 3);
-        p.SendMessage("OnTriggerEnter2D", poly(obj("Spikes", null, "Collision")));
+        p.SendMessage("OnTriggerEnter2D", poly(Scenes.obj("Spikes", null, "Collision")));
         for (int i = 0; i < 300 && (Vector2)p.transform.position != p.respawnPoint; i++) EngineHost.Step();
         at(-7.4f, 77.92f, p.transform.position);
         Assert.True(hand.position.x < -9.5f && b.transform.GetChild(0).gameObject.activeSelf);
@@ -193,7 +185,7 @@ public class LevelTests : GameTest
         playing(p);
 
         // Checkpoints move the respawn point; a DLC respawn past screen 2 lands a screen back.
-        GameObject g = obj("Checkpoints");
+        GameObject g = Scenes.obj("Checkpoints");
         g.AddComponent<AudioSource>();
         g.AddComponent<AudioSource>();
         checkpoints c = g.AddComponent<checkpoints>();
@@ -240,9 +232,9 @@ public class LevelTests : GameTest
     // A door: its fade sprite (child 0), its frame's mesh (child 1) and colliders.
     static Door door(int num, int req = -1)
     {
-        GameObject g = obj("Door");
-        obj("Fade", g).AddComponent<SpriteRenderer>();
-        obj("Mesh", obj("Frame", g)).AddComponent<MeshRenderer>().material = new Material(Shader.Find("Door"));
+        GameObject g = Scenes.obj("Door");
+        Scenes.obj("Fade", g).AddComponent<SpriteRenderer>();
+        Scenes.obj("Mesh", Scenes.obj("Frame", g)).AddComponent<MeshRenderer>().material = new Material(Shader.Find("Door"));
         g.AddComponent<BoxCollider2D>().enabled = false;
         poly(g);
         poly(g);
@@ -261,7 +253,7 @@ public class LevelTests : GameTest
     {
         EngineHost.RegisterScene("Hub", () =>
         {
-            set(obj("LevelData", null, "LevelData").AddComponent<levelData>(), "isHub", true, "nextScene", "Lab_2");
+            set(Scenes.obj("LevelData", null, "LevelData").AddComponent<levelData>(), "isHub", true, "nextScene", "Lab_2");
             set(door(0), "saveType", saveType);
         });
         EngineHost.RegisterScene("Lab_1", Scenes.Intro_0);
@@ -338,13 +330,13 @@ public class LevelTests : GameTest
     {
         EngineHost.RegisterScene("Hub", () =>
         {
-            GameObject l = obj("LevelData", null, "LevelData");
+            GameObject l = Scenes.obj("LevelData", null, "LevelData");
             l.AddComponent<levelData>();
             l.AddComponent<hubSetSpawn>();
             l.AddComponent<returnToLast>();
-            set(obj("Sky").AddComponent<TimeOfDay>(), "hubVer", true, "background", obj("Backdrop").transform,
-                "lightGroup1", obj("L1"), "lightGroup2", obj("L2"), "lightGroup3", obj("L3"));
-            set(obj("End").AddComponent<endTransition>(), "fragment", obj("Fragment"), "door", obj("Exit"));
+            set(Scenes.obj("Sky").AddComponent<TimeOfDay>(), "hubVer", true, "background", Scenes.obj("Backdrop").transform,
+                "lightGroup1", Scenes.obj("L1"), "lightGroup2", Scenes.obj("L2"), "lightGroup3", Scenes.obj("L3"));
+            set(Scenes.obj("End").AddComponent<endTransition>(), "fragment", Scenes.obj("Fragment"), "door", Scenes.obj("Exit"));
         });
         saveManager.setLevel("Hub");
         saveManager.setDLC(dlc);

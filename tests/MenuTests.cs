@@ -23,14 +23,6 @@ public class MenuTests : GameTest
         return db;
     }
 
-    // Boots, starts the game from the title and lets the intro cutscene hand control back.
-    static void play()
-    {
-        boot();
-        GameObject.Find("MainMenu").GetComponent<MainMenuController>().startGame();
-        EngineHost.StepSeconds(11);
-    }
-
     [Fact]
     public void pause_stops_time_holds_control_shows_menu_and_saves()
     {

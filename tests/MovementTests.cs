@@ -19,15 +19,6 @@ public class MovementTests : GameTest
 
     static readonly InputAction.CallbackContext press = ctx(InputActionPhase.Started), release = ctx(InputActionPhase.Canceled);
 
-    /// <summary>Boots, starts play from the title menu and plays the intro until control is back.</summary>
-    static PlayerMovement play()
-    {
-        boot();
-        GameObject.Find("TitleMenu").GetComponent<PauseMenu>().resume();
-        EngineHost.StepSeconds(9);
-        return player;
-    }
-
     /// <summary>Plays Intro_0 made into a level of the given type with screens 2 to 4, time control on.</summary>
     static PlayerMovement play(int type)
     {

@@ -10,13 +10,6 @@ using Object = UnityEngine.Object;
 
 public class StoryTests : GameTest
 {
-    static GameObject go(string name, GameObject parent = null)
-    {
-        GameObject g = new GameObject(name);
-        if (parent != null) g.transform.SetParent(parent.transform, false);
-        return g;
-    }
-
     static void touch(GameObject target, Component other) => target.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
 
     static void walk(float x)
@@ -32,12 +25,12 @@ public class StoryTests : GameTest
     // The credits scene; its music plays from the load, as on awake.
     static void credits()
     {
-        GameObject c = go("Credits");
-        go("Line", c).AddComponent<Text>();
+        GameObject c = Scenes.obj("Credits");
+        Scenes.obj("Line", c).AddComponent<Text>();
         AudioSource a = c.AddComponent<AudioSource>();
         a.clip = AudioClip.Create("Credits", 60 * 44100, 1, 44100, false);
         a.Play();
-        Scenes.set(c.AddComponent<Credits>(), "logo", go("Logo", c).AddComponent<Image>());
+        Scenes.set(c.AddComponent<Credits>(), "logo", Scenes.obj("Logo", c).AddComponent<Image>());
     }
 
     [Fact]
@@ -92,7 +85,7 @@ public class StoryTests : GameTest
         g.GetComponent<TutorialText>().show();
         Assert.Equal("Press A to walk", text.text);
 
-        SpriteRenderer r = go("Prompt").AddComponent<SpriteRenderer>();
+        SpriteRenderer r = Scenes.obj("Prompt").AddComponent<SpriteRenderer>();
         r.color = new Color(1, 1, 1, 0);
         TutorialUI ui = r.gameObject.AddComponent<TutorialUI>();
         EngineHost.Step();
@@ -121,7 +114,7 @@ public class StoryTests : GameTest
         EngineHost.RegisterScene("End_1", () =>
         {
             Scenes.Intro_0();
-            Camera c = go("EndCam").AddComponent<Camera>();
+            Camera c = Scenes.obj("EndCam").AddComponent<Camera>();
             endCameraZoomOut z = c.gameObject.AddComponent<endCameraZoomOut>();
             Scenes.set(z, "mat", mat);
             Scenes.set(z, "sr", new GameObject().AddComponent<SpriteRenderer>());
@@ -130,9 +123,9 @@ public class StoryTests : GameTest
         });
         EngineHost.RegisterScene("Credits", credits);
         boot();
-        GameObject lab = go("EndLab");
-        SpriteRenderer fade = go("Fade", lab).AddComponent<SpriteRenderer>();
-        for (int i = 1; i < 7; i++) go("Part" + i, lab);
+        GameObject lab = Scenes.obj("EndLab");
+        SpriteRenderer fade = Scenes.obj("Fade", lab).AddComponent<SpriteRenderer>();
+        for (int i = 1; i < 7; i++) Scenes.obj("Part" + i, lab);
         Scenes.set(lab.AddComponent<EndLab>(), "machineSound", lab.AddComponent<AudioSource>());
         EngineHost.Step();
         touch(lab, player);
@@ -156,24 +149,24 @@ public class StoryTests : GameTest
     {
         EngineHost.RegisterScene("Credits", credits);
         boot();
-        GameObject pile = go("Pile"), body = go("Body", pile);
+        GameObject pile = Scenes.obj("Pile"), body = Scenes.obj("Body", pile);
         pile.AddComponent<Rigidbody2D>();
         SpringJoint2D sj = pile.AddComponent<SpringJoint2D>();
         sj.enabled = false;
         TargetJoint2D tj = pile.AddComponent<TargetJoint2D>();
-        Scenes.set(go("Lead", pile).AddComponent<endPlayers>(), "isFirst", true);
+        Scenes.set(Scenes.obj("Lead", pile).AddComponent<endPlayers>(), "isFirst", true);
         body.AddComponent<endPlayers>();
         walk(3);
         EngineHost.Step(2);
         Assert.Equal(new Vector2(3, 80), tj.target);
         touch(body, player);
         Assert.True(sj.enabled);
-        touch(body, go("pile_end").AddComponent<BoxCollider2D>());
+        touch(body, Scenes.obj("pile_end").AddComponent<BoxCollider2D>());
         touch(body, player);
         Assert.False(sj.enabled);
 
         Transform cam = cam1.transform;
-        GameObject scroller = go("Scroller"), end = go("End");
+        GameObject scroller = Scenes.obj("Scroller"), end = Scenes.obj("End");
         Scenes.set(end.AddComponent<end_trigger>(), "cam", cam);
         Scenes.set(end.GetComponent<end_trigger>(), "camScroller", scroller);
         EngineHost.Step();
@@ -211,7 +204,7 @@ public class StoryTests : GameTest
         boot();
         PlayerMovement pm = player;
         Camera cam = cam1;
-        GameObject g = go("Boss");
+        GameObject g = Scenes.obj("Boss");
         g.AddComponent<AudioSource>();
         g.AddComponent<AudioSource>();
         checkpoints c = g.AddComponent<checkpoints>();
@@ -248,11 +241,11 @@ public class StoryTests : GameTest
     {
         boot();
         player.controlDisabled = false;
-        Camera cam = go("BossCam").AddComponent<Camera>();
-        CameraScrollOneWay s = go("Scroller").AddComponent<CameraScrollOneWay>();
+        Camera cam = Scenes.obj("BossCam").AddComponent<Camera>();
+        CameraScrollOneWay s = Scenes.obj("Scroller").AddComponent<CameraScrollOneWay>();
         Scenes.set(s, "cam", cam);
         Scenes.set(s, "endPos", 100f);
-        CameraFollow f = go("Follow").AddComponent<CameraFollow>();
+        CameraFollow f = Scenes.obj("Follow").AddComponent<CameraFollow>();
         f.offset = 2;
         foreach (float x in new[] { 10f, 4f })
         {
@@ -300,16 +293,16 @@ public class StoryTests : GameTest
         ld.levelDist = new Vector2(0, 4);
         ld.lastScreen = 2;
         // Parallax: the parent at x 1, the view 10 to its right.
-        GameObject bg = go("Layers", go("Backgrounds"));
+        GameObject bg = Scenes.obj("Layers", Scenes.obj("Backgrounds"));
         bg.transform.parent.position = Vector3.right;
-        go("View", bg).AddComponent<Camera>().transform.position = new Vector3(11, 5, -10);
-        go("Far", bg);
+        Scenes.obj("View", bg).AddComponent<Camera>().transform.position = new Vector3(11, 5, -10);
+        Scenes.obj("Far", bg);
         backgrounds b = bg.AddComponent<backgrounds>();
         b.parallaxLayers = 2;
         b.parallaxSubtlety = 2;
-        go("FPS").AddComponent<FPSCounter>();
-        lightshaft_sway sway = go("Shaft").AddComponent<lightshaft_sway>();
-        GameObject prefab = go("Ball"), em = go("Emitter");
+        Scenes.obj("FPS").AddComponent<FPSCounter>();
+        lightshaft_sway sway = Scenes.obj("Shaft").AddComponent<lightshaft_sway>();
+        GameObject prefab = Scenes.obj("Ball"), em = Scenes.obj("Emitter");
         prefab.AddComponent<EnergyBall>();
         em.transform.position = new Vector3(2, 1, 0);
         em.transform.rotation = Quaternion.Euler(0, 0, 90);
@@ -328,7 +321,7 @@ public class StoryTests : GameTest
         Assert.True(ball == null);
         Assert.Single(Object.FindObjectsOfType<EnergyBall>());
 
-        GameObject fin = go("Ending");
+        GameObject fin = Scenes.obj("Ending");
         fin.tag = "Finish";
         fin.AddComponent<Ending>().moveDown();
         Assert.Equal(-4, fin.transform.position.y);
@@ -337,7 +330,7 @@ public class StoryTests : GameTest
         var log = new System.IO.StringWriter();
         var was = Console.Out;
         Console.SetOut(log);
-        OOBAchievement oob = go("OOB").AddComponent<OOBAchievement>();
+        OOBAchievement oob = Scenes.obj("OOB").AddComponent<OOBAchievement>();
         oob.SendMessage("OnCollisionEnter2D", new Collision2D(fin.AddComponent<BoxCollider2D>()));
         Assert.Equal("", log.ToString());
         oob.SendMessage("OnCollisionEnter2D", new Collision2D(player.GetComponent<Collider2D>()));
