@@ -47,6 +47,9 @@ public class levelData : MonoBehaviour
 
         for (int i = 0; i < scrollObjects.Length; i++)
         {
+            // The last level's bridge camera is destroyed after this level has collected it.
+            if (scrollObjects[i] == null)
+                continue;
             Vector3 pos = scrollObjects[i].transform.localPosition;
             scrollObjects[i].transform.localPosition = new Vector3(player.position.x * 2, pos.y, pos.z);
         }

@@ -227,6 +227,13 @@ public class LevelTests : GameTest
         Assert.True(last == null && HandMovement.level == 2);
         at(3, 78, p.transform.position);
         playing(p);
+
+        // No physics here: the player is moved as walking would, and the new level's cameras follow.
+        p.transform.position = new Vector3(5, 78, 0);
+        EngineHost.Step();
+        GameObject[] cams = GameObject.FindGameObjectsWithTag("Cameras");
+        Assert.Equal(2, cams.Length);
+        Assert.All(cams, c => Assert.Equal(10, c.transform.localPosition.x, 3));
     }
 
     // A door: its fade sprite (child 0), its frame's mesh (child 1) and colliders.

@@ -11,7 +11,7 @@ namespace UnityEngine
         internal GameObject go;
 
         public GameObject gameObject => go;
-        public Transform transform => go.transform;
+        public Transform transform => destroyed ? throw new MissingReferenceException(this) : go.transform;
         public string tag { get => go.tag; set => go.tag = value; }
         public override string name { get => go?.name; set => go.name = value; }
 

@@ -12,8 +12,10 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal SceneData ownScene;
         internal bool active = true;
+        Transform tr;
 
-        public Transform transform { get; private set; }
+        // Reading it off a destroyed object throws, as in Unity.
+        public Transform transform { get => destroyed ? throw new MissingReferenceException(this) : tr; private set => tr = value; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public GameObject gameObject => this;

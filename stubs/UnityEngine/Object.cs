@@ -157,4 +157,11 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
     }
+
+    // Thrown when a destroyed object is still used, as in Unity.
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(Object o)
+            : base("The object of type '" + o.GetType().Name + "' has been destroyed but you are still trying to access it.") { }
+    }
 }
