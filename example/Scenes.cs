@@ -17,8 +17,8 @@ public static class Scenes
 {
     /// <summary>The render textures the level cameras draw into (project assets, shared by the scenes).</summary>
     public static RenderTexture[] renders;
-    /// <summary>The volume mixer the sliders drive.</summary>
-    public static AudioMixer mixer;
+    /// <summary>The music and SFX mixers the volume sliders drive.</summary>
+    public static AudioMixer mixer, sfxMixer;
     /// <summary>The player's input actions, named by the tutorial texts.</summary>
     public static InputActionAsset actions;
 
@@ -26,6 +26,7 @@ public static class Scenes
     {
         renders = new[] { new RenderTexture(1920, 1080, 24), new RenderTexture(1920, 1080, 24), new RenderTexture(1920, 1080, 24) };
         mixer = new AudioMixer();
+        sfxMixer = new AudioMixer();
         actions = inputActions();
         EngineHost.RegisterScene("Startup", Startup);
         EngineHost.RegisterScene("GlobalAssets", GlobalAssets);
@@ -188,8 +189,6 @@ public static class Scenes
     static void pauseMenu(string name, bool isNewGame)
     {
         GameObject root = ui(name, null);
-        PauseMenu menu = root.AddComponent<PauseMenu>();
-        menu.isNewGame = isNewGame;
         GameObject panel = ui("Menu", root);
         panel.AddComponent<CanvasGroup>().interactable = false;
         GameObject bg = ui("Background", panel);
@@ -206,6 +205,12 @@ public static class Scenes
         GameObject settingsMenu = subMenu("Settings", panel), savesMenu = subMenu("Saves", panel);
         GameObject video = subMenu("Video", settingsMenu), sound = subMenu("Audio", settingsMenu);
         GameObject slot = subMenu("SaveSlot", savesMenu);
+        volume(sound, "MusicVolume", mixer);
+        volume(sound, "SFXVolume", sfxMixer);
+
+        // Added after the sliders, so that they start before it hides their submenu.
+        PauseMenu menu = root.AddComponent<PauseMenu>();
+        menu.isNewGame = isNewGame;
         set(menu, "subMenusL1", new[] { settingsMenu, savesMenu });
         set(menu, "subMenusL2", new[] { video, sound, slot });
 
@@ -216,8 +221,6 @@ public static class Scenes
         Dropdown light = ui("Lighting", video).AddComponent<Dropdown>();
         light.AddOptions(new List<string> { "Low", "High" });
         set(menu, "lightSelect", light);
-        volume(sound, "MusicVolume");
-        volume(sound, "SFXVolume");
 
         set(menu, "background", bg.GetComponent<RectTransform>());
         set(menu, "saveMenuText", text("SlotTitle", slot, ""));
@@ -256,7 +259,7 @@ public static class Scenes
         return t;
     }
 
-    static void volume(GameObject parent, string saveName)
+    static void volume(GameObject parent, string saveName, AudioMixer mixer)
     {
         GameObject g = ui(saveName, parent);
         Slider s = g.AddComponent<Slider>();

@@ -207,6 +207,7 @@ public class PauseMenu : MonoBehaviour
                 Time.timeScale = 0;
                 paused = true;
                 this.transform.GetChild(0).gameObject.SetActive(true);
+                OnEnable();
                 // Each pause writes the save to disk.
                 saveManager.saveToXML();
                 StartCoroutine(dn());
@@ -361,6 +362,7 @@ public class PauseMenu : MonoBehaviour
         if (menuLevel <= 0) {
             // On the title menu, closing it also unloads the Startup scene.
             StartCoroutine(fadeMenu(this.transform.GetChild(0).gameObject, isNewGame));
+            updateImage();
             
         }
     }

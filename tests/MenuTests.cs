@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
@@ -17,9 +18,9 @@ public class MenuTests : GameTest
 
     static GameObject panel(PauseMenu m) => m.transform.GetChild(0).gameObject;
 
-    static float mixerDb()
+    static float mixerDb(AudioMixer mixer = null)
     {
-        Scenes.mixer.GetFloat("volume", out float db);
+        (mixer ?? Scenes.mixer).GetFloat("volume", out float db);
         return db;
     }
 
@@ -145,6 +146,18 @@ public class MenuTests : GameTest
         Assert.True(field<Toggle>(m, "fasterHandSelect").isOn);
         Assert.Equal(1, field<Dropdown>(m, "lightSelect").value);
         Assert.Equal(2f, field<float>(player, "speed"));
+
+        // Changed on the title menu, they show on the pause menu in play.
+        field<Toggle>(m, "fullscreenSelect").isOn = true;
+        m.changeFullscreen();
+        m.vSync(true);
+        m.fasterHand(false);
+        m.resume();
+        EngineHost.StepSeconds(9);
+        menu().inputPause(press(InputActionPhase.Started));
+        Assert.True(field<Toggle>(menu(), "fullscreenSelect").isOn);
+        Assert.True(field<Toggle>(menu(), "vsyncSelect").isOn);
+        Assert.False(field<Toggle>(menu(), "fasterHandSelect").isOn);
     }
 
     [Theory]
@@ -170,8 +183,9 @@ public class MenuTests : GameTest
     [Fact]
     public void submenus_open_and_close_with_background_widening_by_depth()
     {
-        boot();
-        PauseMenu m = menu("TitleMenu");
+        play();
+        PauseMenu m = menu();
+        m.inputPause(press(InputActionPhase.Started));
         GameObject[] l1 = field<GameObject[]>(m, "subMenusL1"), l2 = field<GameObject[]>(m, "subMenusL2");
         Transform bg = field<RectTransform>(m, "background");
         void check(float x, float scale)
@@ -195,6 +209,15 @@ public class MenuTests : GameTest
         m.closeMenu(1);
         check(704, 2);
         Assert.False(l1[0].activeSelf);
+
+        // Unpausing from depth 2 leaves the background at depth 0 for the next pause.
+        m.openSubMenu(0);
+        m.openSubMenuL2(0);
+        check(192, 6);
+        m.inputPause(press(InputActionPhase.Started));
+        EngineHost.StepSeconds(1);
+        m.inputPause(press(InputActionPhase.Started));
+        check(704, 2);
     }
 
     [Fact]
@@ -240,8 +263,11 @@ public class MenuTests : GameTest
     public void volume_slider_restores_saved_value_and_applies_changes_in_decibels()
     {
         PlayerPrefs.SetFloat("MusicVolume", 0.25f);
-        PlayerPrefs.SetFloat("SFXVolume", 0.25f);
+        PlayerPrefs.SetFloat("SFXVolume", 0.1f);
         boot();
+        // Applied at boot, each on its own mixer.
+        Assert.Equal(-12.041f, mixerDb(), 2);
+        Assert.Equal(-20f, mixerDb(Scenes.sfxMixer), 2);
         PauseMenu m = menu("TitleMenu");
         m.openSubMenu(0);
         m.openSubMenuL2(1);
