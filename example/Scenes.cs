@@ -120,8 +120,8 @@ public static class Scenes
         cam.AddComponent<SceneLoader>();
 
         GameObject music = obj("MusicManager", null, "MusicManager");
-        audio(music, "Base", 120);
-        for (int i = 0; i < 5; i++) audio(music, "Set" + i, 120);
+        audio(music, "Base", 120).loop = true;
+        for (int i = 0; i < 5; i++) audio(music, "Set" + i, 120).loop = true;
         music.AddComponent<MusicManager>();
 
         pauseMenu("PauseMenu", false);
@@ -171,7 +171,12 @@ public static class Scenes
             GameObject floor = obj("Floor", level, "Platform");
             floor.layer = LayerMask.NameToLayer("Ignore Raycast");
             floor.transform.localPosition = new Vector3(0, -3.38f, 0);
-            floor.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-12, 1), new Vector2(12, 1), new Vector2(12, -1), new Vector2(-12, -1) };
+            Vector2[] points = { new Vector2(-12, 1), new Vector2(12, 1), new Vector2(12, -1), new Vector2(-12, -1) };
+            floor.AddComponent<PolygonCollider2D>().points = points;
+            // The uncut shape, a trigger the cut's rays still find where the shown part grows.
+            PolygonCollider2D whole = floor.AddComponent<PolygonCollider2D>();
+            whole.points = points;
+            whole.isTrigger = true;
             floor.AddComponent<collisionControl>();
         }
 

@@ -225,6 +225,11 @@ public class ScreenTests : GameTest
         kept(f2, 1.5f, -4.38f, 12, -2.38f);
         kept(f3, -12, -4.38f, 1.5f, -2.38f);
 
+        // The hand moves on and level 3's part grows: the cut is found again at the new place.
+        cut(0, 1.5f, -10, 2);
+        f3.SendMessage("OnTriggerStay2D", c2);
+        kept(f3, -12, -4.38f, 3.5f, -2.38f);
+
         // At level 3, level 2 is not shown and level 3 leaving plane 1 is not shown either.
         cut(0, plane("1").screenWidth - 0.1f, -10, 0.5f);
         f2.SendMessage("OnTriggerStay2D", c1);
