@@ -14,8 +14,8 @@ public class Volume : MonoBehaviour
     /// </summary>
     private float oldVal;
 
-    // Start is called before the first frame update
-    void Start()
+    // OnEnable is called each time the slider is shown, so it reads the saved value again
+    void OnEnable()
     {
         slider = GetComponent<Slider>();
         if (PlayerPrefs.HasKey(saveName)) {

@@ -280,6 +280,18 @@ public class MenuTests : GameTest
         EngineHost.Step();
         Assert.Equal(-20f, mixerDb(), 2);
         Assert.Equal(0.1f, PlayerPrefs.GetFloat("MusicVolume"));
+
+        // The pause menu's slider, hidden since boot, shows the title's value in play and keeps it.
+        m.resume();
+        EngineHost.StepSeconds(9);
+        PauseMenu p = menu();
+        p.inputPause(press(InputActionPhase.Started));
+        p.openSubMenu(0);
+        p.openSubMenuL2(1);
+        EngineHost.Step();
+        Assert.Equal(0.1f, p.GetComponentInChildren<Volume>().GetComponent<Slider>().value);
+        Assert.Equal(-20f, mixerDb(), 2);
+        Assert.Equal(0.1f, PlayerPrefs.GetFloat("MusicVolume"));
     }
 
     [Fact]
