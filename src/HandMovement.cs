@@ -35,6 +35,11 @@ public class HandMovement : MonoBehaviour
         speedmod = 1;
     }
 
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         updateCameras();

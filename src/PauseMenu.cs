@@ -157,7 +157,8 @@ public class PauseMenu : MonoBehaviour
         // built at the old size.
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
-        yield return new WaitForFixedUpdate();
+        // No fixed update runs while paused at timeScale 0, so then it waits a frame instead.
+        yield return Time.timeScale > 0 ? new WaitForFixedUpdate() : null;
 
         foreach (GameObject g in GameObject.FindGameObjectsWithTag("Cameras")) {
             g.GetComponent<cameraController>().updateRenderTextures(Screen.resolutions[res].width, Screen.resolutions[res].height);
@@ -165,7 +166,7 @@ public class PauseMenu : MonoBehaviour
         // The mesh aspect is updated only after the render textures have been rebuilt.
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
-        yield return new WaitForFixedUpdate();
+        yield return Time.timeScale > 0 ? new WaitForFixedUpdate() : null;
         GameObject.FindGameObjectWithTag("1").GetComponent<MeshControl>().updateMeshAspect();
         GameObject.FindGameObjectWithTag("2").GetComponent<MeshControl>().updateMeshAspect();
     }

@@ -55,6 +55,7 @@ public class PlayerMovement : MonoBehaviour
     private bool secretActive;
     private bool isJumping;
     private float prevVelY;
+    private Coroutine groundedDelay;
 	public bool isGrounded()
 	{
 		return grounded;
@@ -124,10 +125,10 @@ public class PlayerMovement : MonoBehaviour
             sprite1.SetTrigger("startJump");
             sprite2.SetTrigger("startJump");
 	    }
-	    else if (context.canceled)
+	    else if (context.canceled && rb.velocity.y * (rb.gravityScale > 0 ? 1 : -1) > 0)
 	    {
-		    // Releasing the jump halves the vertical velocity, so a short press gives a lower
-		    // jump.
+		    // Releasing the jump while still rising halves the vertical velocity, so a short press
+		    // gives a lower jump.
 		    rb.velocity = new Vector2(rb.velocity.x, rb.velocity.y/2);
 	    }
     }
@@ -338,6 +339,9 @@ public class PlayerMovement : MonoBehaviour
                 }
 
 			    isJumping = false;
+			    // Landing cancels a pending delay, so it cannot unground the player afterwards.
+			    if (groundedDelay != null) StopCoroutine(groundedDelay);
+			    groundedDelay = null;
 			    grounded = true;
 			    if (!this.levelData.isHub)
 			    {
@@ -362,7 +366,7 @@ public class PlayerMovement : MonoBehaviour
 		    grounded = false;
 		    return;
 	    }
-	    StartCoroutine(setGroundedFalse());
+	    if (groundedDelay == null) groundedDelay = StartCoroutine(setGroundedFalse());
     }
 
     private IEnumerator setGroundedFalse()

@@ -417,6 +417,8 @@ public class collisionControl : MonoBehaviour
         {
             pointMod[i] = pointModList[i];
         }
+        // Drops the second path a split shape left behind.
+        col.pathCount = 1;
         col.points = pointMod;
     }
 }

@@ -100,6 +100,16 @@ public class MovementTests : GameTest
         rb.velocity = Vector2.zero;
         p.jump(press);
         Assert.Equal(0, rb.velocity.y);
+
+        // Landing after walking off an edge and falling leaves no pending delay to unground the player.
+        Vector3 up = new Vector3(0, 3, 0);
+        p.transform.position -= up;
+        EngineHost.Step();
+        p.transform.position += up;
+        EngineHost.Step(10);
+        p.transform.position -= up;
+        EngineHost.Step(2);
+        Assert.True(p.isGrounded());
     }
 
     [Fact]

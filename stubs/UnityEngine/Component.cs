@@ -97,6 +97,8 @@ namespace UnityEngine
             return Coroutine.Start(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine) => routine.Stop();
+
         public void StopAllCoroutines() => Coroutine.StopAll(this);
 
         public static void print(object message) => Debug.Log(message);
