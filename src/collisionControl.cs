@@ -95,11 +95,11 @@ public class collisionControl : MonoBehaviour
             return;
         }
 
-        int num = 0;
+        int side = 0;
 
         if (HandMovement.level == level)
         {
-            num = 0;
+            side = 0;
             if (other.gameObject.tag == "2")
             {
                 return;
@@ -107,7 +107,7 @@ public class collisionControl : MonoBehaviour
         }
         else if (HandMovement.level + 1 == level)
         {
-            num = 1;
+            side = 1;
             if (other.gameObject.tag == "1")
             {
                 return;
@@ -189,13 +189,13 @@ public class collisionControl : MonoBehaviour
                         hitLeft = Physics2D.Raycast(new Vector2(-20, handPosY), Vector2.right, 50, 1 << LayerMask.NameToLayer("RaycastMask"));
                         hitRight = Physics2D.Raycast(new Vector2(20, handPosY), Vector2.left, 50, 1 << LayerMask.NameToLayer("RaycastMask"));
 
-                        if (num == 0)
+                        if (side == 0)
                         {
-                            num = 1;
+                            side = 1;
                         }
-                        else if (num == 1)
+                        else if (side == 1)
                         {
-                            num = 0;
+                            side = 0;
                         }
                         break;
                     case 3:
@@ -208,7 +208,7 @@ public class collisionControl : MonoBehaviour
                 }
                 if (levelData.levelType != 3)
                 {
-                    if (num == 0)
+                    if (side == 0)
                     {
                         pointMod[i] = new Vector2(hitLeft.point.x - transform.localPosition.x, hitLeft.point.y - transform.localPosition.y);
                         pointMod[i+1] = new Vector2(hitRight.point.x - transform.localPosition.x, hitRight.point.y - transform.localPosition.y);
@@ -231,9 +231,9 @@ public class collisionControl : MonoBehaviour
         bool? doOnce = null;
         if (levelData.levelType == 3)
         {
-            if (num == 0)
+            if (side == 0)
             {
-                int num1 = 0;
+                int overlapCount = 0;
                 float furthestX = -10;
 
                 for (int i = pointMod.Length - 1; i>= 0;i--)
@@ -254,7 +254,7 @@ public class collisionControl : MonoBehaviour
                         }
 
                         pointModList.Add(pointMod[i]);
-                        num1++;
+                        overlapCount++;
                     }
                     else if (doOnce == true)
                     {
@@ -267,7 +267,7 @@ public class collisionControl : MonoBehaviour
                     }
                 }
 
-                if ( (num1 == 1) || (pointMod[0].x + transform.position.x < 0 && furthestX + transform.position.x > 0 && num1 == 0))
+                if ( (overlapCount == 1) || (pointMod[0].x + transform.position.x < 0 && furthestX + transform.position.x > 0 && overlapCount == 0))
                 {
                     if (hitMidLeft.collider != null)
                     {

@@ -110,9 +110,9 @@ public class platMagnet : MonoBehaviour
 
         // When the two colliders' point counts differ, the points are rebuilt and movement stops
         // for this step.
-        int num2 = GetComponents<PolygonCollider2D>()[1].GetTotalPointCount();
-        int num = GetComponents<PolygonCollider2D>()[0].GetTotalPointCount();
-        if (num2 != num)
+        int wholePoints = GetComponents<PolygonCollider2D>()[1].GetTotalPointCount();
+        int cutPoints = GetComponents<PolygonCollider2D>()[0].GetTotalPointCount();
+        if (wholePoints != cutPoints)
         {
             colCon.reinitializePoints();
             canMove = false;
