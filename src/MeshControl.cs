@@ -326,8 +326,6 @@ public class MeshControl : MonoBehaviour
             vert[i] = new Vector2(vertices[triangles[i]].x, vertices[triangles[i]].y);
         }
 
-        // This is the same array as vert, so vert is scaled in place as well.
-        var height = vert;
         for (var i = 0; i < vert.Length; i++)
         {
             if (vert[i].x > -screenWidth && vert[i].x < screenWidth)
@@ -336,17 +334,17 @@ public class MeshControl : MonoBehaviour
                 // cut line keeps its real x so the collision boundary lines up with the visible
                 // cut.
                 if (vert[i].x < -screenWidth + 0.2f || vert[i].x > screenWidth - 0.2f)
-                    height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * collisionExtentY);
+                    vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
 
                 else
-                    height[i] = new Vector2(height[i].x, height[i].y * collisionExtentY);
+                    vert[i] = new Vector2(vert[i].x, vert[i].y * collisionExtentY);
             }
             else
-                height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * collisionExtentY);
+                vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
         }
         
         if(col != null)
-            col.points = height;
+            col.points = vert;
     }
 
     /// <summary>
@@ -424,25 +422,22 @@ public class MeshControl : MonoBehaviour
             vert[i] = new Vector2(vertices[triangles[i]].x, vertices[triangles[i]].y);
         }
 
-        var height = vert;
         for (int i = 0; i < vert.Length; i++)
         {
-            // The limits here are fixed at ±5 and ±4.9 with a factor of 2, instead of being tied
-            // to screenHeight and collisionExtentY, so they only line up while those stay at 5 and
-            // 2.
-            if (vert[i].y > -5f && vert[i].y < 5f)
+            // The inner limits are fixed at ±4.9, not tied to screenHeight.
+            if (vert[i].y > -screenHeight && vert[i].y < screenHeight)
             {
                 if (vert[i].y < -4.9 || vert[i].y > 4.9)
-                    height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * 2f);
+                    vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
                 else
-                    height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y);
+                    vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y);
             }
             else
-                height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * 2);
+                vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
         }
         
         if(col != null)
-            col.points = height;
+            col.points = vert;
     }
 
     /// <summary>
@@ -540,15 +535,15 @@ public class MeshControl : MonoBehaviour
 
         // These flags record which border the ray meets: left edge, right edge, or top/bottom,
         // each with a 0.1 tolerance.
-        var flag1 = localVerticesSplit[0] <= -screenWidth + .1f;
-        var flag2 = localVerticesSplit[0] >= screenWidth - .1f;
-        var flag3 = Mathf.Abs(localVerticesSplit[1]) >= screenHeight - .1f;
+        var meetsLeft = localVerticesSplit[0] <= -screenWidth + .1f;
+        var meetsRight = localVerticesSplit[0] >= screenWidth - .1f;
+        var meetsTopOrBottom = Mathf.Abs(localVerticesSplit[1]) >= screenHeight - .1f;
         var triangles = new int[0];
 
         // crossing mesh
         if (whichPlane == 1)
         {
-            if (flag1 && angle <= 180)
+            if (meetsLeft && angle <= 180)
             {
                 triangles = new[]
                 {
@@ -559,7 +554,7 @@ public class MeshControl : MonoBehaviour
                     0, 4, 5
                 };
             }
-            else if (angle <= 180 && angle >= 0 & flag3)
+            else if (angle <= 180 && angle >= 0 & meetsTopOrBottom)
             {
                 triangles = new[]
                 {
@@ -569,7 +564,7 @@ public class MeshControl : MonoBehaviour
                     0, 4, 5
                 };
             }
-            else if (flag2)
+            else if (meetsRight)
             {
                 triangles = new[]
                 {
@@ -578,7 +573,7 @@ public class MeshControl : MonoBehaviour
                     0, 4, 5
                 };
             }
-            else if (flag3)
+            else if (meetsTopOrBottom)
             {
                 triangles = new[]
                 {
@@ -586,7 +581,7 @@ public class MeshControl : MonoBehaviour
                     0, 4, 5
                 };
             }
-            else if (flag1)
+            else if (meetsLeft)
             {
                 triangles = new[]
                 {
@@ -603,14 +598,14 @@ public class MeshControl : MonoBehaviour
                 {
                     0, 0, 0
                 };
-            else if (flag1 && angle <= 180)
+            else if (meetsLeft && angle <= 180)
             {
                 triangles = new[]
                 {
                     0, 5, 6
                 };
             }
-            else if (angle <= 180 && angle >= 0 & flag3)
+            else if (angle <= 180 && angle >= 0 & meetsTopOrBottom)
             {
                 triangles = new[]
                 {
@@ -618,7 +613,7 @@ public class MeshControl : MonoBehaviour
                     0, 2, 6
                 };
             }
-            else if (flag2)
+            else if (meetsRight)
             {
                 triangles = new[]
                 {
@@ -627,7 +622,7 @@ public class MeshControl : MonoBehaviour
                     0, 1, 6
                 };
             }
-            else if (flag3)
+            else if (meetsTopOrBottom)
             {
                 triangles = new[]
                 {
@@ -637,7 +632,7 @@ public class MeshControl : MonoBehaviour
                     0, 3, 6
                 };
             }
-            else if (flag1)
+            else if (meetsLeft)
             {
                 triangles = new[]
                 {
@@ -662,16 +657,15 @@ public class MeshControl : MonoBehaviour
             vert[i] = new Vector2(tempVert[triangles[i]].x, tempVert[triangles[i]].y);
         }
         
-        var height = vert;
         for (var i = 0; i < vert.Length; i++)
         {
             // The same factor of 2 is applied to x and y; unlike the linear cuts, this does not
             // use collisionExtentX.
-            height[i] *= 2;
+            vert[i] *= 2;
         }
         
         if(col != null)
-            col.points = height;
+            col.points = vert;
     }
 
     /// <summary>
@@ -762,21 +756,20 @@ public class MeshControl : MonoBehaviour
             vert[i] = new Vector2( vertices[triangles[i]].x, vertices[triangles[i]].y);
         }   
         
-        var height = vert;
         for (var i = 0; i < vert.Length; i++)
         {
             if (vert[i].x > -screenWidth && vert[i].x < screenWidth)
             {
                 if (vert[i].x < -screenWidth + 0.2f || vert[i].x > screenWidth - 0.2f)
-                    height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * collisionExtentY);
+                    vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
                 else
-                    height[i] = new Vector2(height[i].x, height[i].y * collisionExtentY);
+                    vert[i] = new Vector2(vert[i].x, vert[i].y * collisionExtentY);
             }
             else
-                height[i] = new Vector2(height[i].x * collisionExtentX, height[i].y * collisionExtentY);
+                vert[i] = new Vector2(vert[i].x * collisionExtentX, vert[i].y * collisionExtentY);
         }
         
         if(col != null)
-            col.points = height;
+            col.points = vert;
     }
 }
