@@ -23,7 +23,7 @@ public class PauseMenu : MonoBehaviour
     private int[] subMenuNumber = new int[2];
     public bool isNewGame;
     private PlayerMovement player;
-    private bool tempState;
+    private bool controlDisabledBeforePause;
     private int subMenuLevel;
     
     [SerializeField] private GameObject[] subMenusL1;
@@ -51,8 +51,8 @@ public class PauseMenu : MonoBehaviour
     [SerializeField] private GameObject button_newgame;
     [SerializeField] private GameObject button_resumegame;
 
-    Tween tween1;
-    Tween tween2;
+    Tween scaleTween;
+    Tween moveTween;
 
     [SerializeField] private EventSystem es;
     [SerializeField] private GameObject firstSelected;
@@ -62,7 +62,7 @@ public class PauseMenu : MonoBehaviour
     void Start()
     {
         resSelect.ClearOptions();
-        int num = 0;
+        int currentRes = 0;
         resolutions = new List<string>();
         // Options are listed from the last entry of Screen.resolutions down to the first, so
         // dropdown index n maps back to Screen.resolutions[Length-1-n]; with 5 modes, dropdown 0
@@ -73,11 +73,11 @@ public class PauseMenu : MonoBehaviour
             if (Screen.resolutions[i].width == Screen.width && Screen.resolutions[i].height == Screen.height) {
                 // If several refresh rates share the current size, the one furthest down the
                 // dropdown wins.
-                num = (Screen.resolutions.Length-1) - i;
+                currentRes = (Screen.resolutions.Length-1) - i;
             }
         }
         resSelect.AddOptions(resolutions);
-        resSelect.value = num;
+        resSelect.value = currentRes;
 
         fullscreenSelect.isOn = Screen.fullScreen;
         // Vsync is tracked by quality level, 1 meaning on and 0 off, matching vSync().
@@ -148,9 +148,8 @@ public class PauseMenu : MonoBehaviour
         // Cameras and meshes updated below are looked up by tag and are only present once
         // GlobalAssets is loaded.
         yield return new WaitUntil(() => SceneManager.GetSceneByName("GlobalAssets").isLoaded);
-        int num = resSelect.value;
         // Undo the reversed order used when filling the dropdown.
-        int res = (Screen.resolutions.Length-1) - num;
+        int res = (Screen.resolutions.Length-1) - resSelect.value;
 
         Screen.SetResolution(Screen.resolutions[res].width, Screen.resolutions[res].height, Screen.fullScreen);
         // The new size applies over the next frames; waiting keeps the render textures from being
@@ -191,7 +190,7 @@ public class PauseMenu : MonoBehaviour
                 Cursor.visible = false;
                 // Restore whatever control state the player had before pausing instead of always
                 // enabling it.
-                player.controlDisabled = tempState;
+                player.controlDisabled = controlDisabledBeforePause;
                 Time.timeScale = 1;
                 paused = false;
                 closeMenu(0);
@@ -203,7 +202,7 @@ public class PauseMenu : MonoBehaviour
                 cg.DOFade(1, 0.5f);
                 // Keep the current state so unpausing does not enable control the game had
                 // disabled for a cutscene or similar.
-                tempState = player.controlDisabled;
+                controlDisabledBeforePause = player.controlDisabled;
                 player.controlDisabled = true;
                 Time.timeScale = 0;
                 paused = true;
@@ -211,7 +210,7 @@ public class PauseMenu : MonoBehaviour
                 OnEnable();
                 // Each pause writes the save to disk.
                 saveManager.saveToXML();
-                StartCoroutine(dn());
+                StartCoroutine(reselectFirst());
             }
         }
     }
@@ -326,15 +325,15 @@ public class PauseMenu : MonoBehaviour
     void updateImage() {
         // The background widens with depth: level 0 gives scale 2 and x 704, level 1 scale 4 and x
         // 448, level 2 scale 6 and x 192.
-        tween1 = background.DOScaleX((subMenuLevel+1)*2,0.5f);
-        tween2 = background.DOLocalMoveX((subMenuLevel+1)*-256+960,0.5f);
+        scaleTween = background.DOScaleX((subMenuLevel+1)*2,0.5f);
+        moveTween = background.DOLocalMoveX((subMenuLevel+1)*-256+960,0.5f);
     }
 
     IEnumerator fadeMenu(GameObject menuToFade, bool killStartupScene = false) {
         CanvasGroup cg = menuToFade.GetComponent<CanvasGroup>();
         // Stop the running background tweens so an old width does not overwrite the new one.
-        tween1.Kill();
-        tween2.Kill();
+        scaleTween.Kill();
+        moveTween.Kill();
         yield return cg.DOFade(0, 0.25f).WaitForCompletion();
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
@@ -434,7 +433,7 @@ public class PauseMenu : MonoBehaviour
         GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerMovement>().resetSpeed();
     }
 
-    private IEnumerator dn() {
+    private IEnumerator reselectFirst() {
         // Moving selection away and back on the next frame forces the first button to show as
         // highlighted.
         firstSelected.GetComponent<Button>().FindSelectableOnDown().Select();
