@@ -50,7 +50,7 @@ public class Door : MonoBehaviour
 
             if (doorReq > -1) //if there is a requirement, look through and check if chckpoints are completed
             {
-                bool tester = true;
+                bool requirementsMet = true;
                 // The requirement is cumulative. Every hub slot from doorReq down to 0 must be
                 // visited, so doorReq 2 checks slots 2, 1 and 0.
                 for (int i = doorReq; i >= 0; i--)
@@ -61,12 +61,12 @@ public class Door : MonoBehaviour
                     }
                     else
                     {
-                        tester = false;
+                        requirementsMet = false;
                         break;
                     }
                 }
 
-                if (!tester) //if some prereq is not filled
+                if (!requirementsMet) //if some prereq is not filled
                 {
                     disable();
                 }
@@ -198,10 +198,10 @@ public class Door : MonoBehaviour
     private IEnumerator loadNewAreaSpecial()
     {
         GameObject g = GameObject.FindGameObjectWithTag("MusicManager");
-        int tempCurrentSource = g.GetComponent<MusicManager>().currentSource;
+        int currentSource = g.GetComponent<MusicManager>().currentSource;
         gameObject.GetComponent<BoxCollider2D>().enabled = false;
         GameObject.FindGameObjectWithTag("Cameras").GetComponent<cameraController>().transform.DOMoveY(126f, 4f, snapping: false);
-        g.GetComponents<AudioSource>()[tempCurrentSource + 1].DOFade(0f, 3f);
+        g.GetComponents<AudioSource>()[currentSource + 1].DOFade(0f, 3f);
         g.GetComponents<AudioSource>()[0].DOFade(0f, 3f);
 
         yield return new WaitForSeconds(4f);
@@ -267,10 +267,10 @@ public class Door : MonoBehaviour
         else
         {
             GameObject g = GameObject.FindGameObjectWithTag("MusicManager");
-            int tempCurrentSource = g.GetComponent<MusicManager>().currentSource;
+            int currentSource = g.GetComponent<MusicManager>().currentSource;
             // Fades in the current music source (offset by one past source 0) and silences source
             // 0.
-            g.GetComponents<AudioSource>()[tempCurrentSource + 1].DOFade(1f, 3f);
+            g.GetComponents<AudioSource>()[currentSource + 1].DOFade(1f, 3f);
             g.GetComponents<AudioSource>()[0].DOFade(0f, 3f);
 
             yield return new WaitForSeconds(4f);

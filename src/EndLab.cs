@@ -71,10 +71,10 @@ public class EndLab : MonoBehaviour
 
 
         yield return new WaitForSeconds(5);
-        int currs = music.GetComponent<MusicManager>().currentSource;
+        int currentSource = music.GetComponent<MusicManager>().currentSource;
         // Crossfades from source 0 to the source after currentSource, so the component order on
         // the music object matters.
-        music.GetComponents<AudioSource>()[currs+1].DOFade(1,3);
+        music.GetComponents<AudioSource>()[currentSource+1].DOFade(1,3);
         music.GetComponents<AudioSource>()[0].DOFade(0,3);
         yield return new WaitForSeconds(4);
         // Removes the persistent object once the crossfade is done.

@@ -199,25 +199,25 @@ public class HandMovement : MonoBehaviour
                     {
                         // Clamped at the far end, which snaps straight to the top level.
                         realRot = 360 * -(levelLimitHigh - levelLimitLow);
-                        int a = level;
+                        int prevLevel = level;
                         level = levelLimitHigh;
-                        if(a > level)
+                        if(prevLevel > level)
                             movePlayer(true);
-                        else if(a < level)
+                        else if(prevLevel < level)
                             movePlayer(false);
                         updateCameras();
                     }
                 }
                 else
                 {
-                    int a = level;
+                    int prevLevel = level;
                     // For example, realRot -725 with low 2 gives floor(2.01) + 2 = level 4.
                     level = Mathf.FloorToInt(-realRot / 360) + levelLimitLow;
                     // The player is moved only when the level really changes, and the direction
                     // follows the sign of the change.
-                    if(a > level)
+                    if(prevLevel > level)
                         movePlayer(true);
-                    else if(a < level)
+                    else if(prevLevel < level)
                         movePlayer(false);
                     updateCameras();
                 }
