@@ -44,11 +44,11 @@ public class CameraScrollOneWay : MonoBehaviour
 
         // Progress toward endPos in units of 20. It is zero at endPos and negative before it, so
         // Lerp extrapolates toward player.x*2+3.
-        float i= (player.position.x-endPos) / 20;
+        float progress= (player.position.x-endPos) / 20;
 
         // The target only ever increases, which keeps the scroll one-way.
-        if (Vector3.Lerp(new Vector3(player.position.x * 2 + 3, 0, -5), new Vector3(endPos, 0, -5), i).x> targetCamPos.x)
-            targetCamPos = Vector3.Lerp(new Vector3(player.position.x*2+3, 0, -5),new Vector3(endPos ,0 ,-5),i);
+        if (Vector3.Lerp(new Vector3(player.position.x * 2 + 3, 0, -5), new Vector3(endPos, 0, -5), progress).x> targetCamPos.x)
+            targetCamPos = Vector3.Lerp(new Vector3(player.position.x*2+3, 0, -5),new Vector3(endPos ,0 ,-5),progress);
         
         // Keeps this object on the camera's left edge, at half the visible width (orthographicSize
         // * aspect) left of its centre.

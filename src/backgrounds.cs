@@ -4,23 +4,23 @@ public class backgrounds : MonoBehaviour
 {
 	public int parallaxLayers;
 	public float parallaxSubtlety;
-	private GameObject player;
+	private GameObject cam;
     private levelData levelData;
-    private Vector3 playerPos;
+    private Vector3 camPos;
 	private Vector3 parentPos;
 
 	void Start()
 	{
 		parentPos = transform.parent.position;
-		player = GetComponentInChildren<Camera>().gameObject;
+		cam = GetComponentInChildren<Camera>().gameObject;
         levelData = GameObject.FindGameObjectWithTag("LevelData").GetComponent<levelData>();
     }
 
 	void Update()
 	{
     	parentPos = transform.parent.position;
-    	playerPos = player.transform.position;
-		Vector3 camDif = playerPos - parentPos;
+    	camPos = cam.transform.position;
+		Vector3 camDif = camPos - parentPos;
 		// Starts at child 1, so child 0 never scrolls. Children from index parallaxLayers upward
 		// are also left untouched.
 		for (int i = 1; i < parallaxLayers; i++)

@@ -21,7 +21,7 @@ public class checkpoints : MonoBehaviour
     private int currentCP;
     private Vector3 velocity = Vector3.zero;
     private AudioSource machineSound;
-    private float velocity2;
+    private float orthoSizeVelocity;
     private float targetOrthoSize = 5f;
     private Vector3 targetCamPos = Vector3.zero;
 
@@ -94,7 +94,7 @@ public class checkpoints : MonoBehaviour
 
             if (player.position.x > threshold2)
             {
-                cam.orthographicSize = Mathf.SmoothDamp(cam.orthographicSize, targetOrthoSize, ref velocity2, 1f);
+                cam.orthographicSize = Mathf.SmoothDamp(cam.orthographicSize, targetOrthoSize, ref orthoSizeVelocity, 1f);
             }
 
             // Keeps this object on the left edge of the camera view, at height 180.

@@ -27,21 +27,21 @@ public class endPlayers : MonoBehaviour
         { tj = transform.parent.GetComponent<TargetJoint2D>();
             if (GameObject.FindGameObjectWithTag("Player") != null)
             {
-                p = GameObject.FindGameObjectWithTag("Player").transform;
+                playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
             }
         }
     }
 
-    Transform p;
+    Transform playerTransform;
 
     private void FixedUpdate()
     {
         // Retries the lookup until the player exists, and skips this tick.
-        if (p == null)
+        if (playerTransform == null)
         {
             if(GameObject.FindGameObjectWithTag("Player")!= null)
             { 
-                p = GameObject.FindGameObjectWithTag("Player").transform;
+                playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
             }
             return;
         }
@@ -54,7 +54,7 @@ public class endPlayers : MonoBehaviour
 
         if (isFirst)
         {
-            tj.target = p.position;
+            tj.target = playerTransform.position;
         }
     }
 
