@@ -42,16 +42,16 @@ public class TutorialText : MonoBehaviour {
         }
         
         if (maxNum > 0) {
-            int x = 0;
+            int andIndex = 0;
             for(int i = 0; i < maxNum; i++) {
                 // Each pass finds the next " and "; cutting at the maxNum-th one keeps maxNum
-                // bindings. With fewer, x ends at -1 and the text stays whole.
-                x = bindingString.IndexOf(" and ", x + 1);
-                if (x < 0)
+                // bindings. With fewer, andIndex ends at -1 and the text stays whole.
+                andIndex = bindingString.IndexOf(" and ", andIndex + 1);
+                if (andIndex < 0)
                     break;   
             }
-            if (x >= 0)
-                bindingString = bindingString.Remove(x);
+            if (andIndex >= 0)
+                bindingString = bindingString.Remove(andIndex);
         }
         text.text = prefix + bindingString + suffix;
     }

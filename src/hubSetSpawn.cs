@@ -25,15 +25,15 @@ public class hubSetSpawn : MonoBehaviour
         GetComponent<levelData>().spawnPosition = spawn; 
         if (goforward)
         {
-            StartCoroutine(test(true));
+            StartCoroutine(advanceHand(true));
         }
         else
         {
-            StartCoroutine(test(false));
+            StartCoroutine(advanceHand(false));
         }
     }
 
-    IEnumerator test(bool forward)
+    IEnumerator advanceHand(bool forward)
     {
         // Waits until a second scene is loaded additively, which is where the hand lives.
         yield return new WaitUntil(()=>SceneManager.sceneCount>1);
