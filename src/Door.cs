@@ -17,7 +17,7 @@ public class Door : MonoBehaviour
     private int doorNum;
     public string sceneToLoad;
     public bool lastDoor; //set for the one door in the third level of hub
-    private Material shader;
+    private Material fadeMat;
     private GameObject finalDoor;
     private levelData ld;
 
@@ -135,7 +135,7 @@ public class Door : MonoBehaviour
 
             // Cached here because the same material is faded again after the scene load, when this
             // object has moved across scenes.
-            shader = transform.GetChild(0).GetComponent<SpriteRenderer>().material;
+            fadeMat = transform.GetChild(0).GetComponent<SpriteRenderer>().material;
 
             if (!lastDoor)
             {
@@ -174,11 +174,11 @@ public class Door : MonoBehaviour
         while (Time.time < endFadeTime)
         {
             // _CircleSize runs from 1 down to 0 over one second; half a second in it is 0.5.
-            shader.SetFloat("_CircleSize", -((Time.time - fadeTime) / (endFadeTime - fadeTime)) + 1f);
+            fadeMat.SetFloat("_CircleSize", -((Time.time - fadeTime) / (endFadeTime - fadeTime)) + 1f);
             yield return new WaitForEndOfFrame();
         }
 
-        shader.SetFloat("_CircleSize", 0f);
+        fadeMat.SetFloat("_CircleSize", 0f);
         yield return new WaitForEndOfFrame();
 
         // Must be unparented first, because DontDestroyOnLoad only keeps root objects.
@@ -248,11 +248,11 @@ public class Door : MonoBehaviour
 
             while (Time.time < endFadeTime)
             {
-                shader.SetFloat("_CircleSize", ((Time.time - fadeTime) / (endFadeTime - fadeTime)));
+                fadeMat.SetFloat("_CircleSize", ((Time.time - fadeTime) / (endFadeTime - fadeTime)));
                 yield return new WaitForEndOfFrame();
             }
 
-            shader.SetFloat("_CircleSize", 1.5f);
+            fadeMat.SetFloat("_CircleSize", 1.5f);
 
             finalDoor = GameObject.FindGameObjectWithTag("DoorFinalContainer");
             if(finalDoor != null)

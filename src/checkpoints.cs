@@ -82,14 +82,14 @@ public class checkpoints : MonoBehaviour
 
             // 0 at threshold2 and 1 at threshold2 + 20. For example, 10 units past gives 0.5, an
             // ortho size of 18.5 and a volume of 0.125.
-            float tempMultiplierLerp = (player.position.x - threshold2) / 20f;
+            float progress = (player.position.x - threshold2) / 20f;
 
             // Targets only move forward in x, so walking back never zooms the camera in again.
-            if(Vector3.Lerp(new Vector3(player.position.x*2f, 0, -5f), new Vector3(264, 35, -5), tempMultiplierLerp).x > targetCamPos.x)
+            if(Vector3.Lerp(new Vector3(player.position.x*2f, 0, -5f), new Vector3(264, 35, -5), progress).x > targetCamPos.x)
             {
-                targetOrthoSize = Mathf.Lerp(5f, 32f, tempMultiplierLerp);
-                targetCamPos = Vector3.Lerp(new Vector3(player.position.x * 2f, 0, -5f), new Vector3(264f, 35, -5), tempMultiplierLerp);
-                machineSound.volume = tempMultiplierLerp / 4;
+                targetOrthoSize = Mathf.Lerp(5f, 32f, progress);
+                targetCamPos = Vector3.Lerp(new Vector3(player.position.x * 2f, 0, -5f), new Vector3(264f, 35, -5), progress);
+                machineSound.volume = progress / 4;
             }
 
             if (player.position.x > threshold2)
